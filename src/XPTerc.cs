@@ -359,10 +359,11 @@ namespace AKT3.Classes.XPO.Database
 
                 if (item.TypKorekty == "M" || item.TypKorekty == "D")
                 {
-                    // The new entry starts the day after StanPo. Example: StanPo 2020-01-01 gives
+                    // The new entry stands as of StanPo, where its voivodeship and district are looked
+                    // up, and starts the day after StanPo. Example: StanPo 2020-01-01 gives
                     // AktywneOd 2020-01-02. DateTime.Parse throws if StanPo is missing or not a
                     // date.
-                    XPTerc nowy = new XPTerc(s) { AktywneOd = DateTime.Parse(item.StanPo).AddDays(1), AktywneDo = Vars.GetMaxDateTime(), Kod = kodPo, Nazwa = item.NazwaPo, NazwaDod = item.NazwaDodatkowaPo };
+                    XPTerc nowy = new XPTerc(s) { StanNa = DateTime.Parse(item.StanPo), AktywneOd = DateTime.Parse(item.StanPo).AddDays(1), AktywneDo = Vars.GetMaxDateTime(), Kod = kodPo, Nazwa = item.NazwaPo, NazwaDod = item.NazwaDodatkowaPo };
                     nowy.UpdateNazwaIdx();
                     nowy.Save();
                 }
