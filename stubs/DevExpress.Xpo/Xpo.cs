@@ -148,7 +148,7 @@ namespace DevExpress.Xpo
         }
 
         /// <summary>Selects the rows of T that match the criteria, in the given order.</summary>
-        internal List<T> Load<T>(CriteriaOperator criteria, SortProperty[] sorting)
+        internal List<T> Load<T>(CriteriaOperator criteria, SortProperty[] sorting) where T : XPLiteObject
         {
             Type type = typeof(T);
             var values = new List<object>();
@@ -171,6 +171,7 @@ namespace DevExpress.Xpo
             {
                 sql += " ORDER BY " + string.Join(", ", sorting.Select(s => Column(type, s.PropertyName) + (s.Direction == SortingDirection.Descending ? " DESC" : " ASC")));
             }
+            List<PropertyInfo> columns = Columns(type);
             return Run(sql, values, c =>
             {
                 var list = new List<T>();
@@ -181,12 +182,12 @@ namespace DevExpress.Xpo
                         Loading = true;
                         var o = (T)Activator.CreateInstance(type, this);
                         Loading = false;
-                        foreach (PropertyInfo p in Columns(type))
+                        foreach (PropertyInfo p in columns)
                         {
                             object value = reader[PersistentAttribute.Name(p)];
                             p.SetValue(o, value is DBNull ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType));
                         }
-                        (o as XPLiteObject).Stored = true;
+                        o.Stored = true;
                         list.Add(o);
                     }
                 }
