@@ -159,10 +159,10 @@ namespace AKT3.Classes.XPO.Database
             // The default DateTime means "no date given" and is replaced by the current time.
             if (aktywnoscNa == new DateTime()) { aktywnoscNa = DateTime.Now; }
 
-            // Names may be separated by commas, spaces or semicolons. Each token adds three LIKE
-            // parameters, one each for Kod, Nazwa and NazwaDod. An empty input still yields one
-            // empty token whose pattern "%%" matches any non-null value.
-            string[] qn = names.Trim().Split(',', ' ', ';');
+            // Names may be separated by commas, spaces or semicolons, also several in a row. Each
+            // token adds three LIKE parameters, one each for Kod, Nazwa and NazwaDod. Empty tokens
+            // are dropped, so an empty input adds no name condition at all.
+            string[] qn = names.Trim().Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
             string likes = "";
             List<object> likeParams = new List<object>();
             foreach(string n  in qn)
@@ -411,7 +411,7 @@ namespace AKT3.Classes.XPO.Database
         {
             get
             {
-                return  $"{Kod} {Nazwa}{"(" + NazwaDod + ")"}";
+                return  $"{Kod} {Nazwa}{(string.IsNullOrEmpty(NazwaDod) ? "" : "(" + NazwaDod + ")")}";
             }
         }
         // Static SQL_Create i inne metody do wpływania na proces wdrażania zmian w bazie danych

@@ -102,6 +102,7 @@ namespace AKT3.Tests
             // Names split on separators; the district matches "bolesławiec" too but has no seven-character code.
             Assert.Equal(new[] { "0201022 Nowa(gmina wiejska)", "0201011 Bolesławiec(gmina miejska)" },
                 XPTerc.GetActiveGminy("Nowa;bolesławiec", new DateTime(2019, 6, 1)).Select(t => t.ToString()));
+            Assert.Equal("0201022", XPTerc.GetActiveGminy("Nowa, 0201022", new DateTime(2019, 6, 1)).Single().Kod);
             Assert.Equal(2, XPTerc.GetActiveGminy().Count);
             // By day: an entry ending on 2018-12-31 is still active late on that day.
             Assert.Equal("Bolesławiec", XPTerc.GetByKod("0201022", new DateTime(2018, 12, 31, 23, 59, 0), Session).Single().Nazwa);
