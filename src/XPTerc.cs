@@ -162,10 +162,10 @@ namespace AKT3.Classes.XPO.Database
             // Names may be separated by commas, spaces or semicolons, also several in a row. Each
             // token adds three LIKE parameters, one each for Kod, Nazwa and NazwaDod. Empty tokens
             // are dropped, so an empty input adds no name condition at all.
-            string[] qn = names.Trim().Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] tokens = names.Trim().Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
             string likes = "";
             List<object> likeParams = new List<object>();
-            foreach(string n  in qn)
+            foreach(string n  in tokens)
             {
                 likes += "Or [Kod] like ? ";
                 likes += "Or [Nazwa] like ? ";
