@@ -288,24 +288,24 @@ namespace AKT3.Classes.XPO.Database
                         List<XPTerc> tercs = XPTerc.GetByKod(terc.Kod, s);
                         if (tercs != null && tercs.Count > 0)
                         {
-                            List<XPTerc> exits;
+                            List<XPTerc> existing;
                             // An entry with the same code and names that closed before this
                             // register date is reopened in place rather than duplicated.
-                            exits = tercs.FindAll(x => terc.Kod == x.Kod && terc.Nazwa == x.Nazwa && terc.NazwaDod == x.NazwaDod && terc.StanNa > x.AktywneDo);
-                            foreach (XPTerc ex in exits)
+                            existing = tercs.FindAll(x => terc.Kod == x.Kod && terc.Nazwa == x.Nazwa && terc.NazwaDod == x.NazwaDod && terc.StanNa > x.AktywneDo);
+                            foreach (XPTerc ex in existing)
                             {
                                 ex.StanNa = terc.StanNa;
                                 ex.AktywneDo = Vars.GetMaxDateTime();
                                 ex.Save();
                                 found = true;
                             }
-                            if (!found && (exits == null || exits.Count == 0))
+                            if (!found && (existing == null || existing.Count == 0))
                             {
                                 // A new row is inserted only if no stored entry with this code has
                                 // a StanNa on or after the new one and is still active on it.
                                 // Reloading the same file therefore adds nothing.
-                                exits = tercs.FindAll(x => terc.StanNa <= x.StanNa && x.AktywneDo >= terc.StanNa);
-                                if (exits == null || exits.Count == 0)
+                                existing = tercs.FindAll(x => terc.StanNa <= x.StanNa && x.AktywneDo >= terc.StanNa);
+                                if (existing == null || existing.Count == 0)
                                 {
                                     terc.AktywneOd = terc.StanNa;
                                     terc.AktywneDo = Vars.GetMaxDateTime();
