@@ -403,7 +403,7 @@ namespace AKT3.Classes.XPO.Database
         {
             // The default DateTime means "no date given" and is replaced by the current time.
             if (naDzien == new DateTime()) { naDzien = DateTime.Now; }
-            return new XPCollection<XPTerc>(s, CriteriaOperator.Parse("" + XpoUtils.Criteria.NaDzien("AktywneOd", "AktywneDo", naDzien) + " And [Kod] Like ?", "%" + kod + "%"), new SortProperty("StanNa", SortingDirection.Descending), new SortProperty("Nazwa", SortingDirection.Descending), new SortProperty("Oid", SortingDirection.Descending)).ToList<XPTerc>();
+            return new XPCollection<XPTerc>(s, CriteriaOperator.Parse(XpoUtils.Criteria.NaDzien("AktywneOd", "AktywneDo", naDzien) + " And [Kod] Like ?", "%" + kod + "%"), new SortProperty("StanNa", SortingDirection.Descending), new SortProperty("Nazwa", SortingDirection.Descending), new SortProperty("Oid", SortingDirection.Descending)).ToList<XPTerc>();
         }
         // Calculated properties
         [NonPersistent]
